@@ -8,7 +8,6 @@ using UnityEngine;
 
 namespace GarriNex;
 
-[BepInPlugin("com.zenvevel.GarriNex", "GarriNex", "1.0.0")]
 public class EntryPoint : BasePlugin
 {
     /// <summary>

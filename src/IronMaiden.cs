@@ -207,6 +207,7 @@ namespace GarriNex
             // Cloaked only at 99% health or more. For example, with HealthMax 100 any health below
             // 99 reveals the enemy, so a slightly damaged one stays visible.
             bool doCloak = m_Owner.Damage.Health >= m_Owner.Damage.HealthMax * .99f;
+            m_IsCloaked = doCloak;
 
             foreach (var renderer in m_RenderersToCloak)
             {

@@ -64,7 +64,7 @@ namespace GarriNex
                 L.Debug("invisible wall setup");
                 // Every MeshCollider under "rose", at any depth, goes on the "ProjectileBlocker"
                 // layer.
-                foreach (MeshCollider petal in __instance.transform.FindChild("siren.prefab/flower(Clone)/rose").GetComponentsInChildren<MeshCollider>())
+                foreach (MeshCollider petal in __instance.transform.FindChild("siren.prefab/flower(Clone)/rose").GetComponentsInChildren<MeshCollider>(true))
                 {
                     petal.gameObject.layer = LayerMask.NameToLayer("ProjectileBlocker");
                     L.Debug("Rose Petal hitbox setup");
