@@ -21,6 +21,9 @@ internal static class Program
         Console.WriteLine("== 1. The game loads its enemy assets and the mod's bundles");
         AssetShardManager.LoadEnemyAssets();
         PlaceholderBundles.Load();
+        var stockShooter = AssetAPI.GetLoadedAsset("Assets/AssetPrefabs/CharacterBuilder/Enemies/Shooter/Shooter_CB.prefab");
+        var flowerBundle = AssetAPI.GetLoadedAsset("Assets/Bundle/VenusWeed/content/Flower.prefab");
+        Console.WriteLine($"loaded: {stockShooter.name}, {flowerBundle.name}; shader found: {Shader.Find("Cell/Enemy/EnemyFlesh_CD") != null}");
 
         Console.WriteLine("== 2. The loader finds the plug-in and loads it");
         var pluginType = Assembly.Load("GarriNex").GetTypes()
@@ -31,6 +34,8 @@ internal static class Program
 
         Console.WriteLine("== 3. The enemy assets are loaded");
         AssetShardManager.OnEnemyAssetsLoaded.Invoke();
+        foreach (var template in new[] { Plugin.m_Siren, Plugin.m_Bushman, Plugin.m_Brawler, Plugin.m_IronMaiden })
+            Console.WriteLine($"template {template.name} at {template.transform.position}");
 
         Console.WriteLine("== 4. The game builds and spawns each enemy");
         var agents = new Dictionary<string, EnemyAgent>();

@@ -34,12 +34,12 @@ namespace BepInEx.Logging
 {
     public class ManualLogSource
     {
+        private readonly string m_SourceName;
+
         public ManualLogSource(string sourceName)
         {
-            SourceName = sourceName;
+            m_SourceName = sourceName;
         }
-
-        public string SourceName { get; }
 
         public void LogMessage(object data) => Log("Message", data);
         public void LogDebug(object data) => Log("Debug", data);
@@ -48,7 +48,7 @@ namespace BepInEx.Logging
         private void Log(string level, object data)
         {
             if (Logger.Sources.Contains(this))
-                Console.WriteLine($"[{level,-7}:{SourceName,10}] {data}");
+                Console.WriteLine($"[{level,-7}:{m_SourceName,10}] {data}");
         }
     }
 
