@@ -27,8 +27,7 @@ public class EntryPoint : BasePlugin
         // The mesh is swapped on the renderer's existing bones, so the new mesh has to match that
         // skeleton's bone layout.
         JesterRenderer.sharedMesh = SirenMesh;
-        // The shader swap only reaches MeshRenderers, so it leaves the SkinnedMeshRenderer just
-        // retextured above unchanged.
+        // The shader swap reaches the SkinnedMeshRenderer just retextured above.
         ReplaceShaderInAssetMaterials(JesterPrefab.transform.FindChild("g_shooter").gameObject, EnemyFlesh_CD);
         ReplaceShaderInAssetMaterials(FlowerModel.transform.FindChild("rose").gameObject, EnemyFlesh_CD);
 
@@ -131,9 +130,9 @@ public class EntryPoint : BasePlugin
         // Null or empty keywords are filtered out, so a call with no keywords, or with only blank
         // ones, swaps shaders without touching keyword lists.
         addedKeywords = addedKeywords.Where(x => !string.IsNullOrEmpty(x)).ToArray();
-        // Passing true includes inactive children. Only MeshRenderer is searched, so skinned
-        // meshes under the asset keep their shader.
-        foreach (var renderer in asset.GetComponentsInChildren<MeshRenderer>(true))
+        // Passing true includes inactive children. Every Renderer is searched, so skinned
+        // meshes under the asset are swapped too.
+        foreach (var renderer in asset.GetComponentsInChildren<Renderer>(true))
         {
             // Unity's materials property returns per-renderer instances, so the change affects
             // this copy's renderers and not the shared source materials.

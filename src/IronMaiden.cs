@@ -74,8 +74,8 @@ namespace GarriNex
             newRightShoulder.transform.localPosition = new Vector3(-0.01f, -0.01f, -0.01f);
             newRightShoulder.transform.localEulerAngles = Vector3.zero;
 
-            // Switches every MeshRenderer material under the prefab to the enemy flesh shader,
-            // armour included. SkinnedMeshRenderers are not touched.
+            // Switches every renderer's material under the prefab to the enemy flesh shader,
+            // armour and body included.
             Plugin.ReplaceShaderInAssetMaterials(newMaiden, Plugin.EnemyFlesh_CD);
 
             // The IronMaiden type must already be registered with ClassInjector, which Plugin.Load

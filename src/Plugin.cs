@@ -48,7 +48,7 @@ namespace GarriNex
         }
         
         /// <summary>
-        /// Applies the shader to every MeshRenderer material, including those on inactive children.
+        /// Applies the shader to every renderer's materials, including those on inactive children.
         /// Null or empty keywords are dropped first, and each remaining keyword is appended without
         /// checking for duplicates.
         /// </summary>
@@ -56,7 +56,7 @@ namespace GarriNex
         {
             addedKeywords = addedKeywords.Where(x => !string.IsNullOrEmpty(x)).ToArray();
 
-            foreach (var renderer in asset.GetComponentsInChildren<MeshRenderer>(true))
+            foreach (var renderer in asset.GetComponentsInChildren<Renderer>(true))
             {
                 // Reading .materials gives each renderer its own material instances, so the shared
                 // asset materials are left as they are.

@@ -39,20 +39,21 @@ namespace AssetShards
 
         /// <summary>
         /// Loads the stock enemy prefabs that the mod clones, each a humanoid rig with its body
-        /// renderers, and registers the enemy flesh shader.
+        /// renderers drawn with a plain stock shader, and registers the enemy flesh shader.
         /// </summary>
         public static void LoadEnemyAssets()
         {
             var flesh = new Shader("Cell/Enemy/EnemyFlesh_CD");
             Shader.s_Registered[flesh.name] = flesh;
+            var stock = new Shader("Standard");
 
-            LoadEnemy("Shooter", flesh, "g_shooter", "shooter");
-            LoadEnemy("StrikerBullrush", flesh, "g_striker_bullrush", "striker_bullrush");
-            LoadEnemy("Striker", flesh, "g_body", "striker");
-            LoadEnemy("ShooterRapidFire", flesh, "g_shooter_rapidfire", "shooter_rapidfire", "g_shadow", "shadow");
+            LoadEnemy("Shooter", stock, "g_shooter", "shooter");
+            LoadEnemy("StrikerBullrush", stock, "g_striker_bullrush", "striker_bullrush");
+            LoadEnemy("Striker", stock, "g_body", "striker");
+            LoadEnemy("ShooterRapidFire", stock, "g_shooter_rapidfire", "shooter_rapidfire", "g_shadow", "shadow");
 
             var flyer = new GameObject("Flyer_CB");
-            AddBody(flyer.Child("FlyerTEMP/Tentacles"), "flyer", flesh);
+            AddBody(flyer.Child("FlyerTEMP/Tentacles"), "flyer", stock);
             s_LoadedAssets["Assets/AssetPrefabs/CharacterBuilder/Enemies/Flyer/Flyer_CB.prefab"] = flyer;
         }
 

@@ -25,6 +25,8 @@ namespace GarriNex.Tests
             var sirenBody = Plugin.m_Siren.transform.FindChild("g_shooter").GetComponent<SkinnedMeshRenderer>();
             Assert.Equal("siren", sirenBody.sharedMesh.name);
             Assert.Equal("Siren_Albedo", sirenBody.material.mainTexture.name);
+            Assert.Same(Plugin.EnemyFlesh_CD, Plugin.mat_Siren.shader);
+            Assert.Same(Plugin.EnemyFlesh_CD, Plugin.mat_Brawler.shader);
             Assert.False(Plugin.m_Siren.transform.FindChild("flower(Clone)").gameObject.active);
             Assert.False(Plugin.m_Siren.transform.FindChild("root/Hips/Spine/Chest/Neck/Head/Tentacles(Clone)").gameObject.active);
             Assert.NotNull(Plugin.m_Siren.transform.FindChild("root/Hips/Spine/Chest/Collar(Clone)"));
@@ -35,6 +37,7 @@ namespace GarriNex.Tests
 
             var armor = Plugin.m_IronMaiden.transform.FindChild("root/Hips/Spine/Chest/ChestArmor(Clone)");
             Assert.Same(Plugin.EnemyFlesh_CD, armor.GetComponent<MeshRenderer>().materials[0].shader);
+            Assert.Same(Plugin.EnemyFlesh_CD, Plugin.m_IronMaiden.transform.FindChild("g_shooter_rapidfire").GetComponent<SkinnedMeshRenderer>().material.shader);
             Assert.NotNull(Plugin.m_IronMaiden.GetComponent<IronMaiden>());
 
             var moss = AssetAPI.GetLoadedAsset("Assets/Bundle/VenusWeed/content/EnemyMoss.mat").TryCast<Material>();
@@ -170,6 +173,10 @@ namespace GarriNex.Tests
             Assert.NotEmpty(materials);
             Assert.All(materials, material => Assert.Same(Plugin.EnemyFlesh_CD, material.shader));
             Assert.All(materials, material => Assert.Equal(new[] { "A", "B" }, material.shaderKeywords));
+
+            var shooterBody = Object.Instantiate(AssetAPI.GetLoadedAsset("Assets/AssetPrefabs/CharacterBuilder/Enemies/Shooter/Shooter_CB.prefab").TryCast<GameObject>(), null).transform.FindChild("g_shooter").gameObject;
+            EntryPoint.ReplaceShaderInAssetMaterials(shooterBody, Plugin.EnemyFlesh_CD);
+            Assert.Same(Plugin.EnemyFlesh_CD, shooterBody.GetComponent<SkinnedMeshRenderer>().material.shader);
         }
     }
 }
