@@ -13,10 +13,10 @@ namespace GarriNex
     {
         public static void Inject(Harmony instance)
         {
-            var ramaType = typeof(DramaManager);
+            var dramaType = typeof(DramaManager);
             var myType = typeof(Patch_DramaManager);
             
-            instance.Patch(ramaType.GetMethod("get_GoToCombat"),
+            instance.Patch(dramaType.GetMethod("get_GoToCombat"),
                 prefix: new HarmonyMethod(myType, nameof(get_GoToCombat)));
         }
 

@@ -11,11 +11,11 @@ namespace GarriNex
     {
         public static void Inject(Harmony instance)
         {
-            var bbType = typeof(Enemies.EB_InCombat);
+            var inCombatType = typeof(Enemies.EB_InCombat);
             var myType = typeof(Patch_EB_InCombat);
             
-            var enter = bbType.GetMethod("Enter");
-            var tryscream = bbType.GetMethod("TryScream");
+            var enter = inCombatType.GetMethod("Enter");
+            var tryscream = inCombatType.GetMethod("TryScream");
 
             instance.Patch(enter, postfix: new HarmonyMethod(myType, nameof(Enter)));
             instance.Patch(tryscream, prefix: new HarmonyMethod(myType, nameof(TryScream)));

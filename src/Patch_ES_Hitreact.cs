@@ -10,11 +10,11 @@ namespace GarriNex
     {
         public static void Inject(Harmony instance)
         {
-            var bbType = typeof(ES_Hitreact);
+            var hitreactType = typeof(ES_Hitreact);
             var myType = typeof(Patch_ES_Hitreact);
-            var inCombatMethod = bbType.GetMethod("DoHitReact");
+            var doHitReactMethod = hitreactType.GetMethod("DoHitReact");
 
-            instance.Patch(inCombatMethod, postfix: new HarmonyMethod(myType, nameof(DoHitReact)));
+            instance.Patch(doHitReactMethod, postfix: new HarmonyMethod(myType, nameof(DoHitReact)));
         }
 
         public static void DoHitReact(ES_Hitreact __instance)

@@ -13,9 +13,9 @@ namespace GarriNex
             var waveType = typeof(SurvivalWave);
             var myType = typeof(Patch_SurvivalWave);
             
-            var clearenemiesmethod = waveType.GetMethod("TryPlaySound");
+            var tryPlaySoundMethod = waveType.GetMethod("TryPlaySound");
 
-            instance.Patch(clearenemiesmethod, prefix: new HarmonyMethod(myType, nameof(TryPlaySound)));
+            instance.Patch(tryPlaySoundMethod, prefix: new HarmonyMethod(myType, nameof(TryPlaySound)));
         }
 
         /// <summary>
