@@ -104,7 +104,7 @@ public class EntryPoint : BasePlugin
     {
         // The managed delegate is wrapped as an Il2Cpp Action so it can be added to the game's
         // event.
-        AssetShards.AssetShardManager.OnEnemyAssetsLoaded += (Il2CppSystem.Action)new System.Action(OnEnemyAssetsLoaded);
+        AssetShards.AssetShardManager.OnEnemyAssetsLoaded += new System.Action(OnEnemyAssetsLoaded);
 
         m_Harmony = new Harmony("com.zenvevel.GarriNex");
         Patch_EnemyAgent.Inject(m_Harmony);
@@ -144,7 +144,7 @@ public class EntryPoint : BasePlugin
                     // The existing keywords are kept and the new ones are appended after them. For
                     // example, 2 existing keywords plus 1 added gives an array of 3, with the new
                     // one at index 2. Duplicates are not removed.
-                    string[] keywords = (string[])mat.shaderKeywords;
+                    string[] keywords = mat.shaderKeywords;
                     var oldSize = keywords.Length;
                     System.Array.Resize(ref keywords, keywords.Length + addedKeywords.Length);
                     for (int i = 0; i < addedKeywords.Length; i++)

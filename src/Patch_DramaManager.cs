@@ -33,7 +33,7 @@ namespace GarriNex
             }
             else
             {
-                DramaManager.CheckSyncedPlayerStates(out var isUnderAttack, out var flag2, out var flag3);
+                DramaManager.CheckSyncedPlayerStates(out var isUnderAttack, out _, out _);
                 __result = isUnderAttack;
             }
 
